@@ -1,0 +1,18 @@
+namespace ITMSmobileApp.Models
+{
+    /// <summary>
+    /// Inteface Interface for AppVersionAndBuild
+    /// </summary>
+    public interface IAppVersionAndBuild
+    {
+        /// <summary>
+        /// Gets the version number.
+        /// </summary>
+        string GetVersionNumber();
+
+        /// <summary>
+        /// Gets the build number.
+        /// </summary>
+        string GetBuildNumber();        
+    }
+}
