@@ -3,9 +3,9 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using ITMSmobileApp.Models;
+
+[assembly: Xamarin.Forms.Dependency(typeof(ITMSmobileApp.Droid.VersionAndBuild_Android))]
 
 namespace ITMSmobileApp.Droid
 {

@@ -12,7 +12,8 @@ namespace ITMSmobileApp.Views
             // InitializeComponent must run first: it creates the UserName label and the
             // AboutViewModel binding context used below.
             InitializeComponent();            
-            ITMS_R.NowPageRoute = 0; //메인화면
+            // Shell keeps the page, so the route is set each time it shows, not once.
+            Appearing += (sender, e) => ITMS_R.NowPageRoute = 0; //메인화면
             // Reads ITMS_R.UserInfo directly, so the user must be signed in and UserInfo set
             // before this page is built, or this line throws.
             UserName.Text = ITMS_R.UserInfo.DeptName +" / "+ ITMS_R.UserInfo.RealName +" / "+ ITMS_R.UserInfo.AuthGroupName;

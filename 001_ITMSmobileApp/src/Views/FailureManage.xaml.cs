@@ -11,7 +11,7 @@ namespace ITMSmobileApp.Views
         public FailureManage()
         {
             InitializeComponent();
-            Models.ITMS_R.NowPageRoute = 1;
+            Appearing += (sender, e) => Models.ITMS_R.NowPageRoute = 1;
 
             // BindingContext is the FailureManageViewModel created by the XAML, so it exists only
             // after InitializeComponent; the cast and Initialize must follow it.
