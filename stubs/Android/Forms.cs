@@ -307,8 +307,7 @@ namespace Xamarin.Forms.Platform.Android
             if (page == _shown)
                 return false;
 
-            if (_shown != main)
-                _shown?.SendDisappearing();
+            _shown?.SendDisappearing();
             _shown = page;
             page?.SendAppearing();
             return true;

@@ -69,7 +69,7 @@ namespace ItmsApi
             api.MapPost("/Login/ITMS_Login", (LoginParameter p) => Locked(() => Login(p)));
             api.MapGet("/Login/ITMS_ObstacleCodeList", () => Locked<object>(() => Store.Codes));
             api.MapGet("/Login/Main", (string userName) => Locked(() => Main(userName)));
-            api.MapPost("/Obstacle/ObstacleList", (ObstacleListParameter p) => Locked(() => ObstacleList(p)));
+            api.MapPost("/Obstacle/ObstacleList", (M_ObstacleListVM p) => Locked(() => ObstacleList(p)));
             api.MapGet("/Obstacle/SetViewOK", (string userName, int itemid, string codevalue) => Locked(() => Receive(userName, itemid)));
             api.MapGet("/Obstacle/ObstacleDetail", (int itemid) => Locked(() => Detail(itemid)));
             api.MapPost("/Obstacle/ObstacleDetailSaveDone", (SaveDoneParameter p) => Locked(() => SaveDone(p)));
@@ -151,7 +151,7 @@ namespace ItmsApi
             };
         }
 
-        object ObstacleList(ObstacleListParameter p)
+        object ObstacleList(M_ObstacleListVM p)
         {
             var search = p.SearchText?.Trim();
             var found = Store.Failures.Where(f =>
@@ -366,14 +366,6 @@ namespace ItmsApi
             public string UserId { get; set; }
             public string UserPw { get; set; }
             public string AppToken { get; set; }
-        }
-
-        public class ObstacleListParameter
-        {
-            public string userName { get; set; }
-            public int ViewOpt { get; set; }
-            public int PageNumber { get; set; }
-            public string SearchText { get; set; }
         }
 
         public class SaveDoneParameter

@@ -63,7 +63,7 @@ namespace ITMSmobileApp.ViewModels
         }
 
         /// <summary>
-        /// Choosing a level-2 type rebuilds the level-3 choices and clears the level-3 list,
+        /// Choosing a level-2 type rebuilds the level-3 choices and clears the level-4 list,
         /// keeping the three pickers consistent.
         /// </summary>
         public ITMS_ObstacleCode VMListPick1
