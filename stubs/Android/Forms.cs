@@ -291,7 +291,6 @@ namespace Xamarin.Forms.Platform.Android
                 _main = main;
                 if (main is Shell newShell)
                     newShell.Navigated += (sender, e) => Show();
-                Enable(main);
                 main?.SendAppearing();
             }
 

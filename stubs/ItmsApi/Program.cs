@@ -32,13 +32,12 @@ namespace ItmsApi
 
         public Store Store { get; }
 
-        public string Url { get; }
+        public string Url { get; private set; }
 
-        ItmsApiServer(WebApplication app, Store store, string url)
+        ItmsApiServer(WebApplication app, Store store)
         {
             _app = app;
             Store = store;
-            Url = url;
         }
 
         public static async Task Main(string[] args)
@@ -56,10 +55,11 @@ namespace ItmsApi
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(url);
             var app = builder.Build();
-            var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "data.json"));
-            new ItmsApiServer(app, store, null).Map(app.MapGroup("/api"));
+            var server = new ItmsApiServer(app, Store.Load(Path.Combine(AppContext.BaseDirectory, "data.json")));
+            server.Map(app.MapGroup("/api"));
             await app.StartAsync();
-            return new ItmsApiServer(app, store, app.Urls.First() + "/");
+            server.Url = app.Urls.First() + "/";
+            return server;
         }
 
         public async ValueTask DisposeAsync() => await _app.DisposeAsync();
