@@ -92,10 +92,14 @@ namespace Android.Host
             });
         }
 
+        const string Commands = "commands: show, menu [TITLE], type NAME TEXT, tap TEXT [ROW], pick NAME INDEX, toggle NAME, check TEXT, back, refresh, scan CODE, yes, no, quit";
+
         string Execute(string verb, string rest)
         {
             var args = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
             var page = _platform.CurrentPage;
+            if (rest == "" && new[] { "type", "tap", "pick", "toggle", "check", "scan" }.Contains(verb))
+                return Commands;
             switch (verb)
             {
                 case "show":
@@ -112,7 +116,8 @@ namespace Android.Host
                 case "pick":
                     var picker = Find<Picker>(page, -1, p => Named(p, args[0]) || p.Title == args[0]);
                     if (picker == null) return "no picker: " + args[0];
-                    picker.SelectedIndex = int.Parse(args[1]);
+                    if (args.Length < 2 || !int.TryParse(args[1], out var index)) return "no index: " + rest;
+                    picker.SelectedIndex = index;
                     return null;
                 case "toggle":
                     var toggle = Find<Switch>(page, -1, s => Named(s, rest));
@@ -143,7 +148,7 @@ namespace Android.Host
                     _platform.Answer(verb == "yes");
                     return null;
                 default:
-                    return "commands: show, menu [TITLE], type NAME TEXT, tap TEXT [ROW], pick NAME INDEX, toggle NAME, check TEXT, back, refresh, scan CODE, yes, no, quit";
+                    return Commands;
             }
         }
 
@@ -341,6 +346,8 @@ namespace Android.Host
                     return $"[ {(imageButton.Source as FileImageSource)?.File} ]";
                 case Image image when image.Source is StreamImageSource:
                     return $"({name}: photo)";
+                case Image image when name != null:
+                    return $"({name})";
                 default:
                     return null;
             }
