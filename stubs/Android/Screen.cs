@@ -344,12 +344,26 @@ namespace Android.Host
                     return $"[ {button.Text} ]";
                 case ImageButton imageButton:
                     return $"[ {(imageButton.Source as FileImageSource)?.File} ]";
-                case Image image when image.Source is StreamImageSource:
+                case Image image when image.Source is StreamImageSource source && Loads(source):
                     return $"({name}: photo)";
                 case Image image when name != null:
                     return $"({name})";
                 default:
                     return null;
+            }
+        }
+
+        /// <summary>Opens the image's stream as a renderer does; one that fails to open draws no photo.</summary>
+        static bool Loads(StreamImageSource source)
+        {
+            try
+            {
+                using (source.Stream(CancellationToken.None).Result)
+                    return true;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 

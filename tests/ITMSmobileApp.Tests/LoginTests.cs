@@ -51,7 +51,7 @@ namespace ITMSmobileApp.Tests
         public void LogoutReturnsToLoginAndClearsStoredPassword()
         {
             Login();
-            Assert.Equal("pass1234", Application.Current.Properties["InputPass"]);
+            Assert.NotEqual("pass1234", Application.Current.Properties["InputPass"]);
 
             var shown = Do("menu Logout");
             Assert.Contains("== LoginPage ==", shown);

@@ -218,7 +218,9 @@ namespace ITMSmobileApp.ViewModels
 
                     string responseBody = await response.Content.ReadAsStringAsync();
 
-                    if (responseBody != null && responseBody != "err")
+                    // An answer for a plan that is no longer selected is dropped, so a slower
+                    // earlier request cannot overwrite the selected plan's assets.
+                    if (responseBody != null && responseBody != "err" && planid == _selectDDGItem.Id)
                     {
                         AllAssetList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<DueDiligenceAsset_mobile>>(responseBody);
                         this.DoneCntLabel = "실사 " + AllAssetList.Count(m => m.TranYN == true).ToString();

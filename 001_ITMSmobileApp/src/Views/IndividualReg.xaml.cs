@@ -23,6 +23,8 @@ namespace ITMSmobileApp.Views
     public partial class IndividualReg : ContentPage
     {
         Stream RegImage { get; set; }
+        // The asset number that the last lookup found and that may be saved; null until then.
+        string CheckedAssetNo { get; set; }
 
         public IndividualReg()
         {
@@ -49,11 +51,15 @@ namespace ITMSmobileApp.Views
 
             if (photo != null)
             {
-                // This stream is what SaveDueInfo later uploads as the asset photo.
-                RegImage = photo.GetStream();
+                // The photo is read once, before its file is deleted: RegImage is what SaveDueInfo
+                // later uploads, and the preview opens its own copy of the same bytes.
+                var photoCopy = new MemoryStream();
+                using (var photoStream = photo.GetStream())
+                    photoStream.CopyTo(photoCopy);
+                RegImage = new MemoryStream(photoCopy.ToArray());
 
                 
-                PhotoImage.Source = ImageSource.FromStream(() => { return photo.GetStream(); });
+                PhotoImage.Source = ImageSource.FromStream(() => { return new MemoryStream(photoCopy.ToArray()); });
 
                 string _path = photo.Path;
 
@@ -87,6 +93,7 @@ namespace ITMSmobileApp.Views
 
         private async void GetAssetInfo(string assetNo)
         {
+            CheckedAssetNo = null;
             try
             {
                 System.Net.Http.HttpClientHandler clientHandler = new HttpClientHandler();
@@ -146,6 +153,7 @@ namespace ITMSmobileApp.Views
                                 // an audited asset.
                                 ModelName.TextColor = Color.Black;
                                 SaveButton.IsVisible = true;
+                                CheckedAssetNo = assetNo;
                             }
 
 
@@ -177,8 +185,8 @@ namespace ITMSmobileApp.Views
             };
 
             // "-" is the XAML default for ManagerName, so it means no lookup has filled the fields
-            // yet.
-            if (ManagerName.Text == "-")
+            // yet; a number edited since, or one that a later lookup did not find, is not saved.
+            if (ManagerName.Text == "-" || AssetNo.Text != CheckedAssetNo)
             {
                 await DisplayAlert("알림", "자산번호를 조회해 주세요.", "OK");
             }

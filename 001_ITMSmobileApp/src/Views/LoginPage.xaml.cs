@@ -55,7 +55,17 @@ namespace ITMSmobileApp.Views
             if (Application.Current.Properties.ContainsKey("InputID") == true && Application.Current.Properties.ContainsKey("InputPass") == true && Application.Current.Properties["InputID"] != null && Application.Current.Properties["InputPass"] != null)
             {
                 string vInputID = Application.Current.Properties["InputID"].ToString();
-                string vInputPassword = Application.Current.Properties["InputPass"].ToString();
+                string vInputPassword;
+                try
+                {
+                    vInputPassword = new JALRIRO_DES(ITMS_cryptoKey.CryptoKeyValue).CodeResult(DesType.Decrypt, Application.Current.Properties["InputPass"].ToString());
+                }
+                catch (Exception)
+                {
+                    // A password that an earlier build kept as typed: the user logs in once, and
+                    // the login keeps it encrypted.
+                    return;
+                }
                 bindingModel.IsBusy = true;
                 if (await LoginCheck(vInputID, vInputPassword))
                 {
@@ -144,7 +154,8 @@ namespace ITMSmobileApp.Views
                                 return false;
 
 
-                            Application.Current.Properties["InputPass"] = inputPassword;
+                            // Kept for auto-login as it was sent, encrypted, never as typed.
+                            Application.Current.Properties["InputPass"] = encoded_user_pw;
                             await Application.Current.SavePropertiesAsync();
 
                             if (ITMS_R.UserInfo == null)
