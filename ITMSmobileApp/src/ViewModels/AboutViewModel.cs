@@ -16,13 +16,13 @@ namespace ITMSmobileApp.ViewModels
 
         public ICommand OpenWebCommand { get; }
 
-        M_Main _mainIf;
+        M_Main _mainInfo;
         public M_Main MainInfo
         {
-            get => _mainIf;
+            get => _mainInfo;
             set
             {
-                _mainIf = value;
+                _mainInfo = value;
                 OnPropertyChanged("MainInfo");
             }
         }
@@ -46,10 +46,10 @@ namespace ITMSmobileApp.ViewModels
                     string apiUrl = ApiPath.ApiPathURL + "Login/Main";
                     // EmpNo is appended without URL escaping, so it must not contain query
                     // characters.
-                    string eventPatam = "?userName=" + ITMS_R.UserInfo.EmpNo;
+                    string eventParam = "?userName=" + ITMS_R.UserInfo.EmpNo;
 
                     client.BaseAddress = new Uri(apiUrl);
-                    HttpResponseMessage response = await client.GetAsync(apiUrl + eventPatam);
+                    HttpResponseMessage response = await client.GetAsync(apiUrl + eventParam);
                     response.EnsureSuccessStatusCode();
                     string result = await response.Content.ReadAsStringAsync();
 

@@ -54,7 +54,7 @@ namespace ITMSmobileApp.ViewModels
             {
                 if (!string.IsNullOrEmpty(codenum))
                 {
-                    var item1 = new DueDiligence_Param()
+                    var param = new DueDiligence_Param()
                     {
                         UserEmpno = ITMS_R.UserInfo.EmpNo,
                         DueDiligenceId = ITMS_R.DueDiligence.Id.ToString(),
@@ -64,7 +64,7 @@ namespace ITMSmobileApp.ViewModels
                         DueDiligenceAssetImg = "",
                     };
 
-                    JsonContent contentb = JsonContent.Create(item1);
+                    JsonContent content = JsonContent.Create(param);
 
 
                     var handler = new HttpClientHandler();
@@ -75,7 +75,7 @@ namespace ITMSmobileApp.ViewModels
                         var baseUrl = ApiPath.ApiPathURL + "DueDiligence/DueDiligenceAssetCheck";
                         client.BaseAddress = new Uri(baseUrl);
 
-                        HttpResponseMessage response = await client.PostAsync(baseUrl, contentb);
+                        HttpResponseMessage response = await client.PostAsync(baseUrl, content);
                         response.EnsureSuccessStatusCode();
 
                         string responseBody = await response.Content.ReadAsStringAsync();

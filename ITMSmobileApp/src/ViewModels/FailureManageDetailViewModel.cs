@@ -135,10 +135,10 @@ namespace ITMSmobileApp.ViewModels
                 using (HttpClient client = new HttpClient(clientHandler))
                 {
                     string apiUrl = ApiPath.ApiPathURL + "Obstacle/ObstacleDetail";
-                    string eventPatam = "?itemid=" + itemid;
+                    string eventParam = "?itemid=" + itemid;
 
                     client.BaseAddress = new Uri(apiUrl);
-                    HttpResponseMessage response = await client.GetAsync(apiUrl + eventPatam);
+                    HttpResponseMessage response = await client.GetAsync(apiUrl + eventParam);
                     response.EnsureSuccessStatusCode();
 
                     string result = await response.Content.ReadAsStringAsync();

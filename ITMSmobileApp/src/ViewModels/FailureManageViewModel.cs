@@ -199,11 +199,11 @@ namespace ITMSmobileApp.ViewModels
             }
         }
 
-        public async void ReceiveClick(AMS_ObstacleApproval_Mobile prmt)
+        public async void ReceiveClick(AMS_ObstacleApproval_Mobile item)
         {
             try
             {
-                int Obsid = prmt.Id;
+                int Obsid = item.Id;
 
                 var clientHandler = new HttpClientHandler();
 
@@ -211,11 +211,11 @@ namespace ITMSmobileApp.ViewModels
                 {
                     string apiUrl = ApiPath.ApiPathURL + "Obstacle/SetViewOK";
                     // codevalue=02 is fixed, so this call always sets the same acceptance state.
-                    string eventPatam = string.Format("?userName={0}&itemid={1}&codevalue=02",
+                    string eventParam = string.Format("?userName={0}&itemid={1}&codevalue=02",
                                                             ITMS_R.UserInfo.EmpNo, Obsid);
 
                     client.BaseAddress = new Uri(apiUrl);
-                    HttpResponseMessage response = await client.GetAsync(apiUrl + eventPatam);
+                    HttpResponseMessage response = await client.GetAsync(apiUrl + eventParam);
                     response.EnsureSuccessStatusCode();
 
                     string result = await response.Content.ReadAsStringAsync();

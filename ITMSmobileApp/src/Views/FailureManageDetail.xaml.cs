@@ -44,7 +44,7 @@ namespace ITMSmobileApp.Views
                     SaveType = "0"
                 };
 
-                if (await SaveAssetInfo(p))
+                if (await SaveDoneInfo(p))
                 {
                     await Shell.Current.GoToAsync("//FailureManage");
                 }
@@ -88,7 +88,7 @@ namespace ITMSmobileApp.Views
                     SaveType = "1"
                 };
 
-                if (await SaveAssetInfo(p))
+                if (await SaveDoneInfo(p))
                 {
                     await Shell.Current.GoToAsync("//FailureManage");
                 }
@@ -106,7 +106,7 @@ namespace ITMSmobileApp.Views
         /// other body, a non-success status or any exception gives false, so callers cannot tell a
         /// server refusal from a network failure.
         /// </summary>
-        private async Task<bool> SaveAssetInfo(RegisterParam param)
+        private async Task<bool> SaveDoneInfo(RegisterParam param)
         {
             try
             {

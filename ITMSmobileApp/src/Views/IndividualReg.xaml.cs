@@ -41,8 +41,8 @@ namespace ITMSmobileApp.Views
         
         private async void OnPhotoTapped(object sender, EventArgs e)
         {
-            var image = Plugin.Media.CrossMedia.Current;
-            var photo = await image.TakePhotoAsync(new StoreCameraMediaOptions
+            var media = Plugin.Media.CrossMedia.Current;
+            var photo = await media.TakePhotoAsync(new StoreCameraMediaOptions
             {
                 Name = "ITMS_Asset",
                 PhotoSize = PhotoSize.Custom,
