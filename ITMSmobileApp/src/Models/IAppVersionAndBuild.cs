@@ -1,7 +1,7 @@
 namespace ITMSmobileApp.Models
 {
     /// <summary>
-    /// Inteface Interface for AppVersionAndBuild
+    /// Interface for AppVersionAndBuild
     /// </summary>
     public interface IAppVersionAndBuild
     {

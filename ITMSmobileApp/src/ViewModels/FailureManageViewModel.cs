@@ -203,8 +203,6 @@ namespace ITMSmobileApp.ViewModels
         {
             try
             {
-                int Obsid = item.Id;
-
                 var clientHandler = new HttpClientHandler();
 
                 using (HttpClient client = new HttpClient(clientHandler))
@@ -212,7 +210,7 @@ namespace ITMSmobileApp.ViewModels
                     string apiUrl = ApiPath.ApiPathURL + "Obstacle/SetViewOK";
                     // codevalue=02 is fixed, so this call always sets the same acceptance state.
                     string eventParam = string.Format("?userName={0}&itemid={1}&codevalue=02",
-                                                            ITMS_R.UserInfo.EmpNo, Obsid);
+                                                            ITMS_R.UserInfo.EmpNo, item.Id);
 
                     client.BaseAddress = new Uri(apiUrl);
                     HttpResponseMessage response = await client.GetAsync(apiUrl + eventParam);

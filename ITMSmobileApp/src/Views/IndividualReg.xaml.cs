@@ -96,9 +96,9 @@ namespace ITMSmobileApp.Views
             CheckedAssetNo = null;
             try
             {
-                System.Net.Http.HttpClientHandler clientHandler = new HttpClientHandler();
+                HttpClientHandler clientHandler = new HttpClientHandler();
 
-                using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient(clientHandler))
+                using (HttpClient client = new HttpClient(clientHandler))
                 {
                     var uri = ApiPath.ApiPathURL + "Obstacle/GetAssetInfo";
 
@@ -129,8 +129,7 @@ namespace ITMSmobileApp.Views
                         }
                         else
                         {
-                            var assetInfo = new AssetInfo();
-                            assetInfo = JsonConvert.DeserializeObject<AssetInfo>(ret);
+                            var assetInfo = JsonConvert.DeserializeObject<AssetInfo>(ret);
 
                             ModelName.Text = assetInfo.ModelName;
                             OrgName.Text = assetInfo.OrgName;

@@ -137,8 +137,7 @@ namespace ITMSmobileApp.Views
                     var handler = new HttpClientHandler();
                     using (var httpClient = new HttpClient(handler))
                     {
-                        var apipath = ApiPath.ApiPathURL;
-                        var url = apipath + "Login/ITMS_Login";
+                        var url = ApiPath.ApiPathURL + "Login/ITMS_Login";
 
                         httpClient.BaseAddress = new Uri(url);
                         httpClient.DefaultRequestHeaders.Accept.Clear();
@@ -161,7 +160,6 @@ namespace ITMSmobileApp.Views
                             if (ITMS_R.UserInfo == null)
                                 ITMS_R.UserInfo = new M_UserInfo();
 
-                            JsonConvert.DeserializeObject<M_UserInfo>(result);
                             ITMS_R.UserInfo = JsonConvert.DeserializeObject<M_UserInfo>(result);
 
                             ITMS_R.DueDiligence = null;
@@ -210,11 +208,10 @@ namespace ITMSmobileApp.Views
             using (var httpClient = new HttpClient(handler))
             {
                 var url = ApiPath.ApiPathURL + "login/ITMS_ObstacleCodeList";
-                var parameter = "";
 
                 httpClient.BaseAddress = new Uri(url);
 
-                HttpResponseMessage response = await httpClient.GetAsync(url + parameter);
+                HttpResponseMessage response = await httpClient.GetAsync(url);
                 response.EnsureSuccessStatusCode();
                 var result = await response.Content.ReadAsStringAsync();
                 if (result != null)
